@@ -54,8 +54,8 @@ namespace RenlaNia
                 Path.Combine(progX64, @"Microsoft\Edge\Application\msedge.exe"),
                 Path.Combine(progX86, @"Google\Chrome\Application\chrome.exe"),
                 Path.Combine(progX64, @"Google\Chrome\Application\chrome.exe"),
-                Path.Combine(localApp, @"Google\Chrome\Application\chrome.exe"),
-                Path.Combine(localApp, @"Microsoft\Edge\Application\msedge.exe")
+                Path.Combine(localApp, @"Microsoft\Edge\Application\msedge.exe"),
+                Path.Combine(localApp, @"Google\Chrome\Application\chrome.exe")
             };
 
             string browserExe = null;

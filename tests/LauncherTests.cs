@@ -81,5 +81,13 @@ namespace RenlaNia.Tests
                 Assert.Equal(new[] { "work/xdg-open", expected }, await Run(null, "work/xdg-open"));
             }
         }
+
+        [Theory]
+        [InlineData(@"data/Microsoft\Edge\Application\msedge.exe", @"data/Google\Chrome\Application\chrome.exe")]
+        [InlineData(@"work/Google\Chrome\Application\chrome.exe", @"data/Microsoft\Edge\Application\msedge.exe")]
+        public async Task PrefersEdgeThenMachineWideInstalls(string expected, string other)
+        {
+            Assert.Equal(expected, (await Run("http://x.test", expected, other))[0]);
+        }
     }
 }
