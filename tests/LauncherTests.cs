@@ -18,14 +18,15 @@ namespace RenlaNia.Tests
         static async Task<string[]> Run(string arg, params string[] browsers)
         {
             string root = Directory.CreateTempSubdirectory().FullName;
-            string work = Path.Combine(root, "work"), rec = Path.Combine(root, "rec");
+            string work = Path.Combine(root, "work"), data = Path.Combine(root, "data"), rec = Path.Combine(root, "rec");
             Directory.CreateDirectory(work);
-            Directory.CreateDirectory(Path.Combine(root, "data"));
+            Directory.CreateDirectory(data);
             foreach (var b in browsers)
             {
-                File.WriteAllText(Path.Combine(root, b),
+                string path = Path.Combine(root, b);
+                File.WriteAllText(path,
                     "#!/bin/sh\nprintf '%s\\n' \"$0\" \"$@\" > " + rec + ".tmp; mv " + rec + ".tmp " + rec + "\n");
-                File.SetUnixFileMode(Path.Combine(root, b), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+                File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserExecute);
             }
 
             var psi = new ProcessStartInfo("dotnet") { WorkingDirectory = work };
@@ -34,7 +35,7 @@ namespace RenlaNia.Tests
             {
                 psi.ArgumentList.Add(arg);
             }
-            psi.Environment["XDG_DATA_HOME"] = Path.Combine(root, "data");
+            psi.Environment["XDG_DATA_HOME"] = data;
             psi.Environment["PATH"] = work + ":" + psi.Environment["PATH"];
             using (var p = Process.Start(psi))
             {
